@@ -213,6 +213,7 @@ namespace Website.Data
             }
             catch (Exception ex)
             {
+                oMysqlConnection.Close();
                 throw (ex);
             }
         }
@@ -239,6 +240,7 @@ namespace Website.Data
             }
             catch (Exception ex)
             {
+                oMysqlConnection.Close();
                 throw (ex);
             }
         }

@@ -72,7 +72,9 @@ namespace Website.Data.Tests
             object oBefore = DataAccess.ExecuteScalar(CommandType.Text, Connections);
             Assert.Equal(new[] { "first", "second" }, ReadNames(DataAccess.ExecuteReader(CommandType.Text, "SELECT name FROM test_item ORDER BY id")));
             Assert.Equal(new[] { "second" }, ReadNames(DataAccess.ExecuteReader(CommandType.Text, "SELECT name FROM test_item WHERE id > @id", Params("@id", 1))));
-            // closed readers gave their connections back, so no new one was opened
+            Assert.Throws<MySqlException>(() => DataAccess.ExecuteReader(CommandType.StoredProcedure, "missing_procedure"));
+            Assert.Throws<MySqlException>(() => DataAccess.ExecuteReader(CommandType.StoredProcedure, "missing_procedure", Params("p_name", "second")));
+            // closed and failed readers gave their connections back, so no new one was opened
             Assert.Equal(oBefore, DataAccess.ExecuteScalar(CommandType.Text, Connections));
         }
 
