@@ -79,7 +79,7 @@ namespace Website.Data.Tests
         }
 
         [Fact]
-        public void EachJob_PassesServerErrorToCaller()
+        public void EachMethod_PassesServerErrorToCaller()
         {
             const string CommandText = "SELECT * FROM missing_table";
             Assert.Throws<MySqlException>(() => DataAccess.ExecuteDataSet(CommandType.Text, CommandText));
